@@ -52,6 +52,7 @@ namespace Zenvonex.SMS.Server
             modem.MessageSendStarting += new GsmCommMain.MessageEventHandler(MessageSendStarting);
             modem.LoglineAdded += new LoglineAddedEventHandler(LogWriterHandaling);
             modem.PhoneConnected += new System.EventHandler(this.ModemConnected);
+            modem.PhoneDisconnected += new System.EventHandler(this.ModemDisConnected);
             modem.SIMNumber = SIMNumber;
             if (!modem.IsOpen())
             {
@@ -240,6 +241,8 @@ namespace Zenvonex.SMS.Server
                         }
                     }
                     rvalueList = dataService.SaveReadSMS(liMsgByLogFormated, activePort.SIMNumber);
+                    List<string> savedIndexes = rvalueList.Where(rv => rv.indexValue != "").Select(rv => rv.indexValue).ToList();
+                    rvalueList.AddRange(liVMessage.Where(p => !savedIndexes.Contains(p.Index) && liMsgByLogFormated.Any(f => savedIndexes.Contains(f.Index) && f.RefNumber == p.RefNumber)).Select(p => new ReturnValue { indexValue = p.Index, isSuccess = true }).ToList());
 
                     isError = true;
                 }
@@ -463,6 +466,14 @@ namespace Zenvonex.SMS.Server
             }
             var max = liIntVal.Max(e => e);
             this.UNICODE = max > Convert.ToByte("127");
+        }
+
+        internal void InitialOperator()
+        {
+            if (!modem.IsOpen())
+            {
+                modem.Open();
+            }
         }
 
         public bool CheckConnection()

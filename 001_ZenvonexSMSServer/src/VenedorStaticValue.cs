@@ -26,7 +26,7 @@ namespace Zenvonex.SMS.Server
         {
             get
             {
-                return "123";
+                return _imei;
             }
             set
             {
