@@ -37,14 +37,14 @@ namespace ModemStandIn
                 {
                     Write(command + "\r");
                 }
-                Announce();
-                Write(Answer(command.ToUpperInvariant()));
+                string[] sim = Sim();
+                Announce(sim);
+                Write(Answer(command.ToUpperInvariant(), sim));
             }
         }
 
-        static string Answer(string command)
+        static string Answer(string command, string[] sim)
         {
-            string[] sim = Sim();
             if (command == "AT" || command == "AT+CMGF=0" || command.StartsWith("AT+CPMS="))
             {
                 int used = sim.Count(l => l.Length > 0);
@@ -113,9 +113,8 @@ namespace ModemStandIn
         }
 
         /// <summary>Tells of messages added to the SIM file since it last looked (+CMTI).</summary>
-        static void Announce()
+        static void Announce(string[] sim)
         {
-            string[] sim = Sim();
             for (; announced < sim.Length; announced++)
             {
                 Write(string.Format("\r\n+CMTI: \"SM\",{0}\r\n", announced + 1));
