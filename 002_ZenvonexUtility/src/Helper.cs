@@ -76,9 +76,10 @@ namespace Zenvonex.Utility
         }
 
 
+        private static readonly Random random = new Random();
+
         public static int RandomNumber(int min, int max)
         {
-            Random random = new Random();
             // max is exclusive; min greater than max throws.
             return random.Next(min, max);
         }
