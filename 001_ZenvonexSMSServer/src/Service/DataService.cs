@@ -58,7 +58,7 @@ namespace Zenvonex.SMS.Server.Service
                         sql = string.Format(@"INSERT INTO [SMSRecieved]([SMSIndex],[RecievedDate],[SMSText],[FromMobileNumber],[Status],SimNumber)
                                                         VALUES({0},{1},N'{2}','{3}',{4},'{5}');"
                             , objSMSMessage.Index, dbTime,
-                            objSMSMessage.Message.Replace("'", "''").Replace("\"", @"\"), SqlText(objSMSMessage.Sender), "0", SqlText(simNo));
+                            objSMSMessage.Message.Replace("'", "''"), SqlText(objSMSMessage.Sender), "0", SqlText(simNo));
                     }
                     else
                     {
@@ -154,7 +154,7 @@ namespace Zenvonex.SMS.Server.Service
             sql = string.Format(@"INSERT INTO [SMSRecieved]([SMSIndex],[RecievedDate],[SMSText],[FromMobileNumber],[Status],SimNumber,PartNo,PartMsgReference,TotalPart,SystemDate)
                                                         VALUES({0},'{1}',N'{2}','{3}',{4},'{5}',{6},{7},{8},{9});"
                 , msg.Index , date,
-                msg.Message.Replace("'", "''").Replace("\"", @"\"), SqlText(msg.Sender), msg.ReadStatus, SqlText(simNo),
+                msg.Message.Replace("'", "''"), SqlText(msg.Sender), msg.ReadStatus, SqlText(simNo),
                 msg.PartNo, msg.RefNumber, msg.TotalPart,dbTime);
         }
 
