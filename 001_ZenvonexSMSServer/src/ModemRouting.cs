@@ -217,13 +217,13 @@ namespace Zenvonex.SMS.Server
                     }
 
                     List<SingleMessage> liVMessage = msgsInSim.Where(s => s.IsPartMessage).ToList();
-                    List<IGrouping<int, SingleMessage>> liMsgByLog = liVMessage.GroupBy(g => g.RefNumber).ToList();
+                    List<IGrouping<string, SingleMessage>> liMsgByLog = liVMessage.GroupBy(g => g.Sender + ":" + g.RefNumber).ToList();
                     List<SingleMessage> liMsgByLogFormated = new List<SingleMessage>();
                     if (liMsgByLog.Count > 0)
                     {
-                        foreach (IGrouping<int, SingleMessage> grpMsg in liMsgByLog)
+                        foreach (IGrouping<string, SingleMessage> grpMsg in liMsgByLog)
                         {
-                            var actMsg = liVMessage.Where(s => s.RefNumber == grpMsg.Key).OrderBy(o => o.PartNo);
+                            var actMsg = grpMsg.OrderBy(o => o.PartNo);
                             SingleMessage sMsg = new SingleMessage();
                             foreach (var grp in actMsg)
                             {
@@ -242,7 +242,7 @@ namespace Zenvonex.SMS.Server
                     }
                     rvalueList = dataService.SaveReadSMS(liMsgByLogFormated, activePort.SIMNumber);
                     List<string> savedIndexes = rvalueList.Where(rv => rv.indexValue != "").Select(rv => rv.indexValue).ToList();
-                    rvalueList.AddRange(liVMessage.Where(p => !savedIndexes.Contains(p.Index) && liMsgByLogFormated.Any(f => savedIndexes.Contains(f.Index) && f.RefNumber == p.RefNumber)).Select(p => new ReturnValue { indexValue = p.Index, isSuccess = true }).ToList());
+                    rvalueList.AddRange(liVMessage.Where(p => !savedIndexes.Contains(p.Index) && liMsgByLogFormated.Any(f => savedIndexes.Contains(f.Index) && f.RefNumber == p.RefNumber && f.Sender == p.Sender)).Select(p => new ReturnValue { indexValue = p.Index, isSuccess = true }).ToList());
 
                     isError = true;
                 }
@@ -341,6 +341,7 @@ namespace Zenvonex.SMS.Server
                     if (msgLen > simpleSmsLen)
                     {
                         int _length = 153;
+                        Message = Message +VenedorStaticValue.Vendor;
                         var sList = ConvertToMultiPartPDU(Mobile, Message, _length, 00);
                         liPDU.AddRange(sList);
                     }
@@ -427,10 +428,6 @@ namespace Zenvonex.SMS.Server
             for (int i = 0; i < TotalPart; i++)
             {
                 string smsMsg = StringSlice(ref message, length);
-                if (UNICODE)
-                {
-                    smsMsg +="MIS";
-                }
                 SmsPartSubmitPdu pdu = UNICODE ? new SmsPartSubmitPdu(smsMsg, mobile, "", dataCodingScheme): new SmsPartSubmitPdu(smsMsg, mobile, "");
                 pdu.UserDataHeaderPresent = true;
                 pdu.SendUserDataHeader.IsUDL = true;

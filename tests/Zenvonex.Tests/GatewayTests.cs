@@ -41,10 +41,12 @@ namespace Zenvonex.Tests
         public void Send_QueuedSmsLeaveAsPdusAndStatusesFollow()
         {
             string longText = string.Concat(Enumerable.Repeat("Ten chars.", 20));
+            string longUnicode = string.Concat(Enumerable.Repeat("বাংলা ", 14));
             string insert = "INSERT INTO SMSSent(SMSText,MobileNumber,RequestDateTime,Status,SimNumber,NoOfTry) VALUES (@p0,@p1,@p2,0,@p3,0)";
             Gateway.Sql(insert, "Hello from the gateway", "01711111111", DateTime.Now, Sim);
             Gateway.Sql(insert, longText, "+8801711111112", DateTime.Now, Sim);
             Gateway.Sql(insert, "বাংলা", "01711111113", DateTime.Now, Sim);
+            Gateway.Sql(insert, longUnicode, "01711111115", DateTime.Now, Sim);
             Gateway.Sql(insert, "Too long a number", "012345678901234567890", DateTime.Now, Sim);
             Gateway.Sql(insert, "For another modem", "01711111114", DateTime.Now, "01900000009");
             int before = gateway.Outbox().Count;
@@ -52,13 +54,14 @@ namespace Zenvonex.Tests
             gateway.Manager.StartService();
 
             var sent = gateway.Outbox().Skip(before).ToList();
-            Assert.Equal(new[] { "01711111111", "+8801711111112", "+8801711111112", "01711111113" }, sent.Select(m => m.Sender));
+            Assert.Equal(new[] { "01711111111", "+8801711111112", "+8801711111112", "01711111113", "01711111115", "01711111115", "01711111115" }, sent.Select(m => m.Sender));
             Assert.Equal("Hello from the gateway" + VenedorStaticValue.Vendor, sent[0].Message);
             Assert.Equal(new[] { 1, 2 }, sent.Skip(1).Take(2).Select(m => m.PartNo));
-            Assert.Equal(longText, sent[1].Message + sent[2].Message);
+            Assert.Equal(longText + VenedorStaticValue.Vendor, sent[1].Message + sent[2].Message);
             Assert.Equal("বাংলা" + VenedorStaticValue.Vendor, sent[3].Message);
+            Assert.Equal(longUnicode + VenedorStaticValue.Vendor, string.Concat(sent.Skip(4).Select(m => m.Message)));
             var rows = Data<SentSMS>.DataSource("Select * from SMSSent order by ID");
-            Assert.Equal(new[] { 1, 1, 1, 3, 0 }, rows.Select(r => r.Status));
+            Assert.Equal(new[] { 1, 1, 1, 1, 3, 0 }, rows.Select(r => r.Status));
             Assert.All(rows.Take(3), r => Assert.True(r.MessageReference > 0 && r.NoOfTry == 1));
         }
 
@@ -68,15 +71,17 @@ namespace Zenvonex.Tests
             gateway.AddToSim(
                 "00040D91881017111111F100006221310151000011C8329BFD066D50E730BD7C0FE73729",
                 "00040B811037333333F30008622131017100000A09AC09BE098209B209BE",
+                "00040D91881057555555F50000622131015100000CD3701E2442A74520F7FB0E",
                 "00440D91881027222222F200006221310161000012050003090201A061391DF47697412F10",
-                "00440D91881027222222F200006221310161000010050003090202E061391D44BFBF5D");
+                "00440D91881027222222F200006221310161000010050003090202E061391D44BFBF5D",
+                "00440D91881067666666F6000062213101510000140500030902019E7474590E9A97DDE4B21C04");
 
             gateway.Manager.StartService();
 
-            var rows = Data<SMSRecieved>.DataSource("Select * from SMSRecieved where FromMobileNumber in ('+8801711111111','01733333333','+8801722222222') order by ID");
-            Assert.Equal(new[] { "Hello {gateway}", "বাংলা", "Part one / part two." }, rows.Select(r => r.SMSText));
-            Assert.Equal(new[] { 1, 2, 4 }, rows.Select(r => r.SMSIndex));
-            Assert.All(rows, r => Assert.Equal(0, r.Status));
+            var rows = Data<SMSRecieved>.DataSource("Select * from SMSRecieved where FromMobileNumber in ('+8801711111111','01733333333','+8801755555555','+8801722222222','+8801766666666') order by ID");
+            Assert.Equal(new[] { "Hello {gateway}", "বাংলা", "Say \"hi\" now", "Part one / part two.", "Other sender " }, rows.Select(r => r.SMSText));
+            Assert.Equal(new[] { 1, 2, 3, 5, 6 }, rows.Select(r => r.SMSIndex));
+            Assert.Equal(new[] { 0, 0, 0, 0, 3 }, rows.Select(r => r.Status));
             Assert.True(gateway.SimIsEmpty());
         }
 
