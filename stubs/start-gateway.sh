@@ -7,7 +7,7 @@ set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
 gcc -shared -fPIC -o "$root/stubs/ptyioctl.so" "$root/stubs/ptyioctl.c" -ldl
 dotnet build "$root/Zenvonex.slnx" -nologo -v q
-bin=$root/001_ZenvonexSMSServer/bin/Debug/net48
+bin=$root/Zenvonex.SMS.Server/bin/Debug/net48
 mkdir -p "$root/run" && cd "$root/run"
 [ -f zenvonex.db ] || mono "$bin/SqlServerStandIn.exe" zenvonex.db "$bin/Database/Schema.sql"
 touch sim.txt outbox.txt
