@@ -80,7 +80,7 @@ namespace Zenvonex.SMS.Server
             GsmCommMain sitePort = (GsmCommMain)sender;
             SentSMS sms = new SentSMS();
             sms.ID = e.Pdu.RefId;
-            sms.Status = 2;
+            sms.Status = (int)Service.SentStatus.Sending;
             sms.NoOfTry = 1;
             sms.MessageReference = e.Pdu.CarriarReference;
             this.dataService.UpdateSentTable(sms);
@@ -99,7 +99,7 @@ namespace Zenvonex.SMS.Server
                 {
                     SentSMS sms = new SentSMS();
                     sms.ID = e.Pdu.RefId;
-                    sms.Status = 3;
+                    sms.Status = (int)Service.SentStatus.Failed;
                     sms.NoOfTry = 1;
                     this.dataService.UpdateSentTable(sms);
                     LogWriter.WriteLog(e.Exception.Message);
@@ -130,7 +130,7 @@ namespace Zenvonex.SMS.Server
                 {
                     SentSMS sms = new SentSMS();
                     sms.ID = e.Pdu.RefId;
-                    sms.Status = 1;
+                    sms.Status = (int)Service.SentStatus.Success;
                     sms.NoOfTry = 1;
                     sms.MessageReference = e.Pdu.CarriarReference;
                     this.dataService.UpdateSentTable(sms);

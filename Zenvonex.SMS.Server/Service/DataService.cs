@@ -58,7 +58,7 @@ namespace Zenvonex.SMS.Server.Service
                         sql = string.Format(@"INSERT INTO [SMSRecieved]([SMSIndex],[RecievedDate],[SMSText],[FromMobileNumber],[Status],SimNumber)
                                                         VALUES({0},{1},N'{2}','{3}',{4},'{5}');"
                             , objSMSMessage.Index, dbTime,
-                            objSMSMessage.Message.Replace("'", "''"), SqlText(objSMSMessage.Sender), "0", SqlText(simNo));
+                            objSMSMessage.Message.Replace("'", "''"), SqlText(objSMSMessage.Sender), (int)ReadStatus.Unprocessed, SqlText(simNo));
                     }
                     else
                     {
