@@ -72,12 +72,10 @@ namespace Zenvonex.SMS.Server
         }
         void LogWriterHandaling(object sender, LoglineAddedEventArgs e)
         {
-            var text = e.Text;
-            LogWriter.WriteLog(string.Format("{0}\t{1}.", e.Level, text));
+            LogWriter.WriteLog(string.Format("{0}\t{1}.", e.Level, e.Text));
         }
         void MessageSendStarting(object sender, MessageEventArgs e)
         {
-            GsmCommMain sitePort = (GsmCommMain)sender;
             SentSMS sms = new SentSMS();
             sms.ID = e.Pdu.RefId;
             sms.Status = (int)Service.SentStatus.Sending;
@@ -423,7 +421,7 @@ namespace Zenvonex.SMS.Server
         private List<PDUConverter.Pdu.SmsSubmitPdu> ConvertToMultiPartPDU(string mobile, string message, int length, byte dataCodingScheme)
         {
             List<SmsSubmitPdu> liPDU = new List<SmsSubmitPdu>();
-            int TotalPart = (int)Math.Ceiling((double)message.Length / (double)length);
+            int TotalPart = (int)Math.Ceiling((double)message.Length / length);
             var refNo = Helper.RandomNumber(0, 225);
             for (int i = 0; i < TotalPart; i++)
             {
@@ -461,8 +459,7 @@ namespace Zenvonex.SMS.Server
                 int intVal = Convert.ToInt32(_c);
                 liIntVal.Add(intVal);
             }
-            var max = liIntVal.Max(e => e);
-            this.UNICODE = max > Convert.ToByte("127");
+            this.UNICODE = liIntVal.Max() > 127;
         }
 
         internal void InitialOperator()

@@ -42,9 +42,6 @@ namespace Zenvonex.SMS.Server.Service
             {
                 ReturnValue rValue = new ReturnValue();               
 
-                string Phonenumber = objSMSMessage.Sender;
-                string text = objSMSMessage.Message;
-
                 try
                 {
                     string sql = "";
