@@ -150,7 +150,7 @@ namespace Zenvonex.SMS.Server
         void ReadSMSProcessing(GsmCommMain activePort)
         {
             bool isError = false;
-            bool isLicValid = false;
+            bool isLicenseMessage = false;
             ShortMessageCollection msgsInSim = activePort.Inbox(memoryLocation,VenedorStaticValue.Vendor);
             while (true)
             {
@@ -171,13 +171,13 @@ namespace Zenvonex.SMS.Server
 
                 if (LicenseMessVendor.Any())
                 {
-                    isLicValid = true;
+                    isLicenseMessage = true;
                 }
                 else
                 {
                     List<SingleMessage> listmessage = msgsInSim.Where(s => !s.IsPartMessage).ToList();
                     rvalueList = dataService.SaveReadSMS(listmessage, activePort.SIMNumber);
-                    isLicValid = false;
+                    isLicenseMessage = false;
                 }
 
                 bool isRestart = false;
@@ -203,7 +203,7 @@ namespace Zenvonex.SMS.Server
                             activePort.DeleteMessage(indexVal, memoryLocation);
                         }
 
-                        if (isLicValid)
+                        if (isLicenseMessage)
                         {
                             isRestart = true;
                             break;
@@ -214,12 +214,12 @@ namespace Zenvonex.SMS.Server
                         break;
                     }
 
-                    List<SingleMessage> liVMessage = msgsInSim.Where(s => s.IsPartMessage).ToList();
-                    List<IGrouping<string, SingleMessage>> liMsgByLog = liVMessage.GroupBy(g => g.Sender + ":" + g.RefNumber).ToList();
-                    List<SingleMessage> liMsgByLogFormated = new List<SingleMessage>();
-                    if (liMsgByLog.Count > 0)
+                    List<SingleMessage> liPartMessage = msgsInSim.Where(s => s.IsPartMessage).ToList();
+                    List<IGrouping<string, SingleMessage>> liMsgByRef = liPartMessage.GroupBy(g => g.Sender + ":" + g.RefNumber).ToList();
+                    List<SingleMessage> liJoinedMsg = new List<SingleMessage>();
+                    if (liMsgByRef.Count > 0)
                     {
-                        foreach (IGrouping<string, SingleMessage> grpMsg in liMsgByLog)
+                        foreach (IGrouping<string, SingleMessage> grpMsg in liMsgByRef)
                         {
                             var actMsg = grpMsg.OrderBy(o => o.PartNo);
                             SingleMessage sMsg = new SingleMessage();
@@ -235,12 +235,12 @@ namespace Zenvonex.SMS.Server
                                 sMsg.IsPartMessage = grp.IsPartMessage;
                                 sMsg.Message = sMsg.Message + grp.Message;
                             }
-                            liMsgByLogFormated.Add(sMsg);
+                            liJoinedMsg.Add(sMsg);
                         }
                     }
-                    rvalueList = dataService.SaveReadSMS(liMsgByLogFormated, activePort.SIMNumber);
+                    rvalueList = dataService.SaveReadSMS(liJoinedMsg, activePort.SIMNumber);
                     List<string> savedIndexes = rvalueList.Where(rv => rv.indexValue != "").Select(rv => rv.indexValue).ToList();
-                    rvalueList.AddRange(liVMessage.Where(p => !savedIndexes.Contains(p.Index) && liMsgByLogFormated.Any(f => savedIndexes.Contains(f.Index) && f.RefNumber == p.RefNumber && f.Sender == p.Sender)).Select(p => new ReturnValue { indexValue = p.Index, isSuccess = true }).ToList());
+                    rvalueList.AddRange(liPartMessage.Where(p => !savedIndexes.Contains(p.Index) && liJoinedMsg.Any(f => savedIndexes.Contains(f.Index) && f.RefNumber == p.RefNumber && f.Sender == p.Sender)).Select(p => new ReturnValue { indexValue = p.Index, isSuccess = true }).ToList());
 
                     isError = true;
                 }
@@ -266,16 +266,16 @@ namespace Zenvonex.SMS.Server
             {
                 return;
             }
-            List<SentSMS> obj = dataService.GetUnsentSms(modem.SIMNumber);
-            if (obj == null)
+            List<SentSMS> unsentSms = dataService.GetUnsentSms(modem.SIMNumber);
+            if (unsentSms == null)
             {
                 return;
             }
 
-            if (obj.Count > 0)
+            if (unsentSms.Count > 0)
             {
                 List<PDUConverter.Pdu.SmsSubmitPdu> pdu = new List<PDUConverter.Pdu.SmsSubmitPdu>();
-                foreach (SentSMS smsItem in obj)
+                foreach (SentSMS smsItem in unsentSms)
                 {
                     try
                     {
@@ -477,10 +477,10 @@ namespace Zenvonex.SMS.Server
 
         public void InitiatSMS_SentToVendor(string message,string vendorMobile)
         {
-            var freq = ConvertToPDU(vendorMobile, message).FirstOrDefault();
-            if (freq != null)
+            var pdu = ConvertToPDU(vendorMobile, message).FirstOrDefault();
+            if (pdu != null)
             {
-                modem.SendMessage(freq, VenedorStaticValue.VendorRef);
+                modem.SendMessage(pdu, VenedorStaticValue.VendorRef);
             }
         }
 

@@ -23,7 +23,7 @@ namespace Zenvonex.SMS.Server.Service
         {
             ModemConfigs commSetting = CommPortSettings.GetModemConfig();
 
-            string e = "";
+            string modemInfos = "";
             if (commSetting != null)
             {                
                 foreach (var com in commSetting.ComPort)
@@ -33,8 +33,8 @@ namespace Zenvonex.SMS.Server.Service
                         if (com.IsActive)
                         {
                             ModemRouting commRouting = new ModemRouting(com.PortName, com.BaudRate, com.ReadTimeout, com.SimNumber);
-                            e += string.Format("{0}:{1} ", com.PortName, com.SimNumber);
-                            VenedorStaticValue.ModemInfos = e;
+                            modemInfos += string.Format("{0}:{1} ", com.PortName, com.SimNumber);
+                            VenedorStaticValue.ModemInfos = modemInfos;
                             CommList.Add(commRouting);
                         }
                     }

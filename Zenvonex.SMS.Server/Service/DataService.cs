@@ -188,9 +188,9 @@ namespace Zenvonex.SMS.Server.Service
             CommonConnection conn = new CommonConnection();
           try
           {
-              string del = DateFormater.DateTimeForQuery(DateTime.Now, conn.DatabaseType);
+              string deliveryTime = DateFormater.DateTimeForQuery(DateTime.Now, conn.DatabaseType);
 
-            string sql = string.Format("Update SMSSent set  Status={1},NoOfTry={2},MessageReference={3},DeliveryDateTime={4} where Id={0}", item.ID, item.Status, item.NoOfTry, item.MessageReference, del);
+            string sql = string.Format("Update SMSSent set  Status={1},NoOfTry={2},MessageReference={3},DeliveryDateTime={4} where Id={0}", item.ID, item.Status, item.NoOfTry, item.MessageReference, deliveryTime);
 
             conn.ExecuteNonQuery(sql);
           }
